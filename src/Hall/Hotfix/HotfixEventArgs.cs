@@ -151,6 +151,29 @@ namespace Hall.Hotfix
     }
 
     /// <summary>
+    /// 加载完成
+    /// </summary>
+    public sealed class LoadingValueEventArgs : GameEventArgs
+    {
+        public static readonly int EventId = typeof(LoadingValueEventArgs).GetHashCode();
+
+        public override int Id
+        {
+            get { return EventId; }
+        }
+
+        public static LoadingValueEventArgs Create()
+        {
+            LoadingValueEventArgs loadingValueEventArgs = ReferencePool.Acquire<LoadingValueEventArgs>();
+            return loadingValueEventArgs;
+        }
+
+        public override void Clear()
+        {
+        }
+    }
+
+    /// <summary>
     /// 登出事件
     /// </summary>
     public class LoginOutEventArgs : GameEventArgs

@@ -170,7 +170,7 @@ namespace Hall.Hotfix
                 (assetName, asset, duration, userData) =>
                 {
                     m_LoadedFlag[Utility.Text.Format("Font.{0}", fontName)] = true;
-                    Main.Hotfix.UGuiForm.SetMainFont((Font)asset);
+                    Main.UGuiForm.SetMainFont((Font)asset);
                 },
                 (assetName, status, errorMessage, userData) =>
                 {

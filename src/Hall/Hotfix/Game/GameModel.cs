@@ -1,4 +1,3 @@
-using Hall.Hotfix.Utility;
 using Main;
 using UnityEngine;
 
