@@ -125,6 +125,7 @@ namespace Hall.Hotfix
             SingleMono<UserDataManager>.Instance.InitData(buffer);
             SingleMono<RoomInfoManager>.Instance.Init();
             SingleMono<PersonalInfoManager>.Instance.Init();
+            GameEntry.Event.Fire(this, LoginSuccessEventArgs.Create());
         }
         
         

@@ -37,8 +37,6 @@ namespace Hall.Hotfix
             base.OnUpdate(procedureOwner, elapseSeconds, realElapseSeconds);
             if (isLoginSuccess)
             {
-                // isLoginSuccess is never set to true in the shown handlers. The move to the hall
-                // happens only through other paths.
                 ChangeState<ProcedureHall>(procedureOwner);
             }
         }
@@ -72,7 +70,7 @@ namespace Hall.Hotfix
 
         private void OnLoginSuccess(object sender, GameFramework.Event.GameEventArgs e)
         {
-            
+            isLoginSuccess = true;
         }
     }
 }
