@@ -14,7 +14,7 @@ namespace UnityGameFramework.Runtime
 {
     public sealed class ResourceComponent : MonoBehaviour
     {
-        private const int ChunkLength = 32;
+        private const int ChunkLength = 4;
         private const int TotalRetryCount = 2;
 
         private readonly List<KeyValuePair<float, Action>> m_Loads = new List<KeyValuePair<float, Action>>();
