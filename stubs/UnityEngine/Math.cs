@@ -127,14 +127,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public void Set(float x, float y, float width, float height)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public static class Mathf
@@ -155,6 +147,11 @@ namespace UnityEngine
         }
 
         public static float Max(float a, float b)
+        {
+            return a > b ? a : b;
+        }
+
+        public static int Max(int a, int b)
         {
             return a > b ? a : b;
         }

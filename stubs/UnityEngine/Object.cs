@@ -106,7 +106,12 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        internal bool activeInHierarchy
+        public bool activeSelf
+        {
+            get { return m_Active; }
+        }
+
+        public bool activeInHierarchy
         {
             get
             {
@@ -380,9 +385,15 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
+        // Placed by anchoredPosition around the pivot; setting it moves and sizes the transform.
         public Rect rect
         {
-            get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
+            get { return new Rect(anchoredPosition.x - pivot.x * sizeDelta.x, anchoredPosition.y - pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
+            set
+            {
+                sizeDelta = new Vector2(value.width, value.height);
+                anchoredPosition = new Vector2(value.x + pivot.x * value.width, value.y + pivot.y * value.height);
+            }
         }
     }
 

@@ -323,7 +323,7 @@ namespace Hall.Hotfix
                 {
                     PutObj(true);
                 }
-                for (int i = m_firstIdx - 1; i >= idx; i--)
+                for (int i = Mathf.Min(m_firstIdx, idx + m_showCount) - 1; i >= idx; i--)
                 {
                     GameObject obj = GetObj(false);
                     OnRefreshItem(obj, i);
@@ -338,7 +338,7 @@ namespace Hall.Hotfix
                     PutObj(false);
                 }
                 int start = Mathf.Min(m_listSize, idx + m_showCount);
-                for (int i = m_firstIdx + m_showCount; i < start; i++)
+                for (int i = Mathf.Max(m_firstIdx + m_showCount, idx); i < start; i++)
                 {
                     GameObject obj = GetObj(true);
                     OnRefreshItem(obj, i);

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace Hall.Hotfix
 {
 /// <summary>
-/// Intended to fit the UI inside the screen's safe area on devices with a notch.
+/// Fits the UI inside the screen's safe area on devices with a notch.
 /// </summary>
 public class UIAdapter : MonoBehaviour
 {
@@ -17,7 +17,7 @@ public class UIAdapter : MonoBehaviour
         // Horizontal space outside the safe area. Half of it is used as the left offset, e.g. 2400
         // - 2280 = 120 gives an offset of 60.
         float width = ww - Screen.safeArea.width;
-        RectTransform?.rect.Set(width/2,0,Screen.safeArea.width,Screen.safeArea.height);   
+        if (RectTransform != null) RectTransform.rect = new Rect(width/2,0,Screen.safeArea.width,Screen.safeArea.height);
         print("ww  = " + ww);
         print("width = " + width);
         print("Screen.safeArea.width = " + Screen.safeArea.width);
