@@ -405,21 +405,18 @@ namespace Tests
             }
         }
 
-        // A screen differing from 1920x1080 on both sides scales by the larger ratio; one matching side keeps scale 1.
+        // A screen differing from 1920x1080 scales by the larger ratio so the background covers it; one matching side and a smaller other keeps 1.
         [Fact]
         public void UIBgAdapterScalesToCoverScreen()
         {
             try
             {
-                Screen.SetResolution(2400, 1200, true);
-                Vector3 s = new GameObject("bg").AddComponent<UIBgAdapter>().transform.localScale;
-                float want = Math.Max(2400 / 1920f, 1200 / 1080f);
-                Assert.Equal((want, want, want), (s.x, s.y, s.z));
-                foreach ((int w, int h) in new[] { (2400, 1080), (1920, 1200) })
+                foreach ((int w, int h) in new[] { (2400, 1080), (1920, 1200), (1600, 1080) })
                 {
                     Screen.SetResolution(w, h, true);
-                    s = new GameObject("bg").AddComponent<UIBgAdapter>().transform.localScale;
-                    Assert.Equal((1f, 1f, 1f), (s.x, s.y, s.z));
+                    Vector3 s = new GameObject("bg").AddComponent<UIBgAdapter>().transform.localScale;
+                    float want = Math.Max(w / 1920f, h / 1080f);
+                    Assert.Equal((want, want, want), (s.x, s.y, s.z));
                 }
             }
             finally

@@ -15,9 +15,9 @@ public class UIBgAdapter : MonoBehaviour
         var currentScreenWidth = Screen.width;
         var currentScreenHeight = Screen.height;
         
-        // Only scales when both dimensions differ from the design size. A screen that matches in
-        // just one dimension is left at scale 1.
-        if (currentScreenHeight != UIAdapt_TargetHeight && currentScreenWidth != UIAdapt_TargetWidth)
+        // Scales when either dimension differs from the design size. A screen that matches one
+        // dimension and is smaller in the other stays at scale 1.
+        if (currentScreenHeight != UIAdapt_TargetHeight || currentScreenWidth != UIAdapt_TargetWidth)
         {
             var heigth_Scale =  currentScreenHeight/UIAdapt_TargetHeight ;
             var width_Scale =  currentScreenWidth/UIAdapt_TargetWidth ;
