@@ -7,9 +7,6 @@ namespace GameFramework.UI
 {
     public interface IUIForm
     {
-        int SerialId { get; }
-
-        object Handle { get; }
     }
 
     public interface IUIGroup

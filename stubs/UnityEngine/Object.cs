@@ -56,11 +56,6 @@ namespace UnityEngine
             return (T)Scene.Instantiate(original);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Scene.Instantiate(original);
-        }
-
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in Scene.All())
@@ -292,11 +287,6 @@ namespace UnityEngine
 
         [field: SerializeField]
         public Vector3 localScale { get; set; } = Vector3.one;
-
-        public Transform parent
-        {
-            get { return m_Parent; }
-        }
 
         public int childCount
         {

@@ -6,11 +6,6 @@ namespace UnityGameFramework.Runtime
 {
     public static class Log
     {
-        public static void Info(string format, params object[] args)
-        {
-            Debug.Log(Text(format, args));
-        }
-
         public static void Warning(string format, params object[] args)
         {
             Debug.LogWarning(Text(format, args));
