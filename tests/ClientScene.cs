@@ -25,10 +25,11 @@ namespace Tests
     {
         public readonly GameServer Server;
         private readonly List<string> m_Log = new List<string>();
+        private readonly string m_TempData;
 
         public ClientScene(Action<GameServerOptions> configure = null, string updatableDir = null, string dataDir = null, bool start = true)
         {
-            Application.persistentDataPath = dataDir ?? Directory.CreateTempSubdirectory("client").FullName;
+            Application.persistentDataPath = dataDir ?? (m_TempData = Directory.CreateTempSubdirectory("client").FullName);
             GameServerOptions options = new GameServerOptions { GatewayPort = 0, HallPort = 0, RoomPortsFree = true, HeartbeatSeconds = 0, Log = AddLog };
             configure?.Invoke(options);
             Server = new GameServer(options);
@@ -134,6 +135,10 @@ namespace Tests
             EngineLoop.Reset();
             Application.logMessageReceived -= OnLog;
             Server.Dispose();
+            if (m_TempData != null)
+            {
+                Directory.Delete(m_TempData, true);
+            }
         }
     }
 }
