@@ -140,5 +140,30 @@ namespace Tests
                 Directory.Delete(m_TempData, true);
             }
         }
+
+        /// <summary>
+        /// Moves a file of the build's copy aside until disposed.
+        /// </summary>
+        public static IDisposable Hide(string relativePath)
+        {
+            string path = Path.Combine(AppContext.BaseDirectory, relativePath);
+            File.Move(path, path + ".hidden");
+            return new Restore(() => File.Move(path + ".hidden", path));
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action m_Action;
+
+            public Restore(Action action)
+            {
+                m_Action = action;
+            }
+
+            public void Dispose()
+            {
+                m_Action();
+            }
+        }
     }
 }

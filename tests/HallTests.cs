@@ -130,19 +130,13 @@ namespace Tests
         [Fact]
         public void MissingGameAssetHoldsLoading()
         {
-            string atlas = Path.Combine(AppContext.BaseDirectory, SpriteAtlasDef.AtlasDefs["TeenPattiUIAtlas"]);
-            File.Move(atlas, atlas + ".hidden");
-            try
+            using (ClientScene.Hide(SpriteAtlasDef.AtlasDefs["TeenPattiUIAtlas"]))
+            using (ClientScene scene = new ClientScene())
             {
-                using ClientScene scene = new ClientScene();
                 scene.Login();
                 Assert.True(scene.RunUntil(() => scene.Logged("TeenPattiUIAtlas.spriteatlas load error")));
                 scene.Run(1);
                 Assert.Equal("ProcedureLoading", scene.Procedure);
-            }
-            finally
-            {
-                File.Move(atlas + ".hidden", atlas);
             }
         }
 

@@ -25,7 +25,7 @@ namespace Tests
         [Fact]
         public void MissingMetadataFileIsLoggedAndHoldsTheHotfix()
         {
-            using (Hide("Assets/StreamingAssets/Main.dll.bytes"))
+            using (ClientScene.Hide("Assets/StreamingAssets/Main.dll.bytes"))
             using (ClientScene scene = new ClientScene())
             {
                 Assert.True(scene.RunUntil(() => scene.Logged("Main.dll")));
@@ -52,7 +52,7 @@ namespace Tests
         [Fact]
         public void ConfigThatFailsToLoadIsLoggedAndHoldsPreload()
         {
-            using (Hide("Assets/Main/Configs/Runtime/DefaultConfig.txt"))
+            using (ClientScene.Hide("Assets/Main/Configs/Runtime/DefaultConfig.txt"))
             using (ClientScene scene = new ClientScene())
             {
                 Assert.True(scene.RunUntil(() => scene.Logged("Can not load config")));
@@ -72,31 +72,6 @@ namespace Tests
             Assert.Contains("procedure: ProcedureLogin", screen.ToString());
             Assert.Contains(UIViewNameDef.Login + " group=Default", screen.ToString());
             Assert.Equal("Default", Main.GameEntry.UI.GetUIForm(UIViewNameDef.Login).UIGroup.Name);
-        }
-
-        /// <summary>
-        /// Moves a file of the build's copy aside until disposed.
-        /// </summary>
-        private static IDisposable Hide(string relativePath)
-        {
-            string path = Path.Combine(AppContext.BaseDirectory, relativePath);
-            File.Move(path, path + ".hidden");
-            return new Restore(() => File.Move(path + ".hidden", path));
-        }
-
-        private sealed class Restore : IDisposable
-        {
-            private readonly Action m_Action;
-
-            public Restore(Action action)
-            {
-                m_Action = action;
-            }
-
-            public void Dispose()
-            {
-                m_Action();
-            }
         }
     }
 }
