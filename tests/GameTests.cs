@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Hall.Hotfix;
 using Server;
 using UnityEngine.UI;
@@ -74,6 +75,10 @@ namespace Tests
                     return errorShown && scene.Procedure == "ProcedureLogin" && scene.Logged("[room] close") && scene.Logged("[hall] close");
                 }));
                 Assert.Null(SingleMono<UserDataManager>.Instance.UserData);
+                if (mid == 20)
+                {
+                    Assert.DoesNotContain(scene.Log, line => Regex.IsMatch(line, @"^[\w.]+Exception\b"));
+                }
             }
         }
 

@@ -111,6 +111,19 @@ namespace Tests
             events.Fire(3, msg);
             events.UnSubscribe(3, a);
             Assert.Empty(ran);
+
+            Action<CSBuffer> self = null;
+            self = m => { ran.Add("self"); events.UnSubscribe(4, self); };
+            events.Subscribe(4, self);
+            events.Subscribe(4, a);
+            events.Subscribe(4, b);
+            events.Fire(4, msg);
+            Assert.Equal(new[] { "self", "a", "b" }, ran);
+            ran.Clear();
+            events.Subscribe(5, a);
+            events.Subscribe(5, self = m => { ran.Add("last"); events.UnSubscribe(5, self); });
+            events.Fire(5, msg);
+            Assert.Equal(new[] { "a", "last" }, ran);
         }
 
         [Fact]

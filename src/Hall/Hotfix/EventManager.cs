@@ -111,18 +111,17 @@ public class EventManager
         if (m_EventDic.ContainsKey(id))
         {
             List<EventHelp> list = m_EventDic[id];
-            // Once-only handlers are recycled after they run, and i steps back so the next entry
-            // is not skipped. Changes a handler makes to this list while it runs also shift the
-            // index.
-            for (int i = 0; i < list.Count; i++)
+            // Walks a copy, so a handler may unsubscribe itself or another one; an entry that is
+            // no longer in the list is passed over. Once-only handlers are recycled after they run.
+            foreach (EventHelp eh in list.ToArray())
             {
-                if(list[i].action!=null)
-                    list[i].action(msg);
-                if (list[i].isOnce)
+                if (!list.Contains(eh))
+                    continue;
+                if(eh.action!=null)
+                    eh.action(msg);
+                if (eh.isOnce && list.Remove(eh))
                 {
-                    EnQueue(list[i]);
-                    list.Remove(list[i]);
-                    i--;
+                    EnQueue(eh);
                 }
             }
         }
