@@ -439,8 +439,9 @@ namespace Tests
                 GameObject go = Spawn("""
                     { "name": "ui", "rect": true, "components": [ { "type": "Hall.Hotfix.UIAdapter", "fields": { "RectTransform": "" } } ] }
                     """);
-                Rect r = ((RectTransform)go.transform).rect;
-                Assert.Equal(((2400 - safe.width) / 2, 0f, safe.width, safe.height), (r.x, r.y, r.width, r.height));
+                RectTransform r = (RectTransform)go.transform;
+                Assert.Equal(((2400 - safe.width) / 2, 0f, safe.width, safe.height), (r.anchoredPosition.x, r.anchoredPosition.y, r.sizeDelta.x, r.sizeDelta.y));
+                Assert.Equal((0f, 0f, 0f, 0f, 0f, 0f), (r.anchorMin.x, r.anchorMin.y, r.anchorMax.x, r.anchorMax.y, r.pivot.x, r.pivot.y));
                 new GameObject("none").AddComponent<UIAdapter>();
                 Assert.Empty(errors.Lines);
             }

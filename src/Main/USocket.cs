@@ -98,9 +98,9 @@ namespace Main
                 byte[] header = new byte[HeaderLength];
                 while (true)
                 {
-                    await stream.ReadExactlyAsync(header);
+                    await ReadFullAsync(stream, header);
                     byte[] payload = new byte[BinaryPrimitives.ReadInt32LittleEndian(header)];
-                    await stream.ReadExactlyAsync(payload);
+                    await ReadFullAsync(stream, payload);
                     ushort mid = BinaryPrimitives.ReadUInt16LittleEndian(header.AsSpan(4));
                     ushort sid = BinaryPrimitives.ReadUInt16LittleEndian(header.AsSpan(6));
                     Post(socket, () =>
@@ -123,6 +123,18 @@ namespace Main
                 error = e.Message;
             }
             Post(socket, () => Fail(error));
+        }
+
+        private static async Task ReadFullAsync(Stream stream, byte[] buffer)
+        {
+            for (int read = 0, count; read < buffer.Length; read += count)
+            {
+                count = await stream.ReadAsync(buffer, read, buffer.Length - read);
+                if (count == 0)
+                {
+                    throw new EndOfStreamException();
+                }
+            }
         }
 
         public void Send(CSBuffer buffer)

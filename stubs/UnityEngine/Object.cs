@@ -375,15 +375,10 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        // Placed by anchoredPosition around the pivot; setting it moves and sizes the transform.
+        // Placed by anchoredPosition around the pivot.
         public Rect rect
         {
             get { return new Rect(anchoredPosition.x - pivot.x * sizeDelta.x, anchoredPosition.y - pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
-            set
-            {
-                sizeDelta = new Vector2(value.width, value.height);
-                anchoredPosition = new Vector2(value.x + pivot.x * value.width, value.y + pivot.y * value.height);
-            }
         }
     }
 

@@ -28,7 +28,17 @@ namespace Main.Hotfix
 
         public static int Read7BitEncodedInt32(this BinaryReader binaryReader)
         {
-            return binaryReader.Read7BitEncodedInt();
+            int value = 0;
+            for (int shift = 0; shift < 35; shift += 7)
+            {
+                byte b = binaryReader.ReadByte();
+                value |= (b & 0x7F) << shift;
+                if (b < 0x80)
+                {
+                    return value;
+                }
+            }
+            throw new FormatException("Bad 7-bit encoded Int32.");
         }
     }
 }
