@@ -13,7 +13,8 @@ public class ScrollNumText : MonoBehaviour
 
 
     /// <summary>
-    /// A single sequence with auto-kill off; every call appends its tween to it.
+    /// The latest sequence. A started sequence takes no more tweens, so every call puts its tween in a
+    /// new sequence that first waits for what is left of this one.
     /// </summary>
     private Sequence scrollSequence;
     void Awake()
@@ -40,6 +41,7 @@ public class ScrollNumText : MonoBehaviour
             return;
         }
         
+        scrollSequence = DOTween.Sequence().AppendInterval(scrollSequence.Duration() - scrollSequence.Elapsed());
         scrollSequence.Append(DOTween.To((value) =>
          {
              var t = value.ToString("F2");
@@ -56,6 +58,7 @@ public class ScrollNumText : MonoBehaviour
             return;
         }
 
+        scrollSequence = DOTween.Sequence().AppendInterval(scrollSequence.Duration() - scrollSequence.Elapsed());
         scrollSequence.Append(DOTween.To((value) =>
         {
             var t = value.ToString("F2");

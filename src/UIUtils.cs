@@ -4,14 +4,15 @@ using DG.Tweening;
 public class UIUtils
 {
     /// <summary>
-    /// All fades share one static sequence. OnComplete sets that sequence's single callback, so the
-    /// latest action replaces earlier ones.
+    /// A started sequence takes no more tweens, so each fade gets a new sequence, whose OnComplete runs
+    /// that fade's action.
     /// </summary>
     private static Sequence scrollSequence = DOTween.Sequence();
 
 
     public static void CanvasGroupGradient(UnityEngine.CanvasGroup canvasgroup, float start, float end, float time, Action action)
     {
+        scrollSequence = DOTween.Sequence();
         scrollSequence.Append(DOTween.To((value) =>
         {
             canvasgroup.alpha = value;

@@ -233,6 +233,14 @@ namespace Tests
                 Assert.Equal(4f.ToString("F2") + "%", text.text);
                 EngineLoop.Step(0.5f);
                 Assert.Equal(5f.ToString("F2") + "%", text.text);
+                // A roll asked for while one plays waits for it to end.
+                num.ScrollNum(5, 7, 1, "$");
+                EngineLoop.Step(0.5f);
+                num.ScrollNumEnd(7, 9, 1, "%");
+                EngineLoop.Step(0.25f);
+                Assert.Equal("$" + 6.5f.ToString("F2"), text.text);
+                EngineLoop.Step(0.75f);
+                Assert.Equal(8f.ToString("F2") + "%", text.text);
                 num.ScrollNum(7, 7, 1, "$");
                 Assert.Equal("$" + 7f, text.text);
                 num.ScrollNumEnd(7, 7, 1, "%");
@@ -298,6 +306,9 @@ namespace Tests
                 Assert.Equal((0f, 1), (group.alpha, done));
                 EngineLoop.Step(0.5f);
                 Assert.Equal(1, done);
+                UIUtils.CanvasGroupGradient(group, 0, 1, 1, () => done++);
+                EngineLoop.Step(1f);
+                Assert.Equal((1f, 2), (group.alpha, done));
             }
             finally
             {

@@ -1,5 +1,6 @@
-// Stand-in for DOTween (DG.Tweening): linear float tweens, sequences that play appended tweens one after
-// another, OnComplete, SetAutoKill and Transform.DOBlendableLocalMoveBy, advanced by EngineLoop.Step.
+// Stand-in for DOTween (DG.Tweening): linear float tweens, sequences that play appended tweens and intervals one
+// after another, OnComplete, SetAutoKill, Duration, Elapsed and Transform.DOBlendableLocalMoveBy,
+// advanced by EngineLoop.Step.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,6 +16,9 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal bool autoKill = true;
         internal bool complete;
+        internal bool killed;
+        internal float duration;
+        internal float elapsed;
 
         // Advances by dt; returns the time left over once complete, or -1 while still running.
         internal abstract float Run(float dt);
@@ -32,8 +36,6 @@ namespace DG.Tweening
         private readonly DOSetter<float> setter;
         private readonly float from;
         private readonly float to;
-        private readonly float duration;
-        private float elapsed;
 
         internal Tweener(DOSetter<float> setter, float from, float to, float duration)
         {
@@ -64,27 +66,35 @@ namespace DG.Tweening
     {
         private readonly List<Tween> items = new List<Tween>();
         private int index;
+        private bool started;
 
-        // The tween now plays inside this sequence. Appending to a finished sequence plays it again from
-        // the new tween on.
+        // The tween now plays inside this sequence. A sequence that has started or been killed takes no
+        // more; the tween then plays on its own.
         public Sequence Append(Tween t)
         {
+            if (started || killed)
+            {
+                return this;
+            }
             DOTween.active.Remove(t);
             items.Add(t);
-            complete = false;
-            if (!DOTween.active.Contains(this))
-            {
-                DOTween.active.Add(this);
-            }
+            duration += t.duration;
             return this;
+        }
+
+        public Sequence AppendInterval(float interval)
+        {
+            return Append(new Tweener(value => { }, 0, 0, interval));
         }
 
         internal override float Run(float dt)
         {
+            started = true;
             if (complete)
             {
                 return dt;
             }
+            elapsed += dt;
             for (; index < items.Count; index++)
             {
                 dt = items[index].Run(dt);
@@ -128,20 +138,37 @@ namespace DG.Tweening
                 {
                     if (t.Run(dt) >= 0 && t.autoKill)
                     {
-                        active.Remove(t);
+                        Kill(t);
                     }
                 }
                 catch (Exception e)
                 {
                     Debug.LogError(e);
-                    active.Remove(t);
+                    Kill(t);
                 }
             }
+        }
+
+        internal static void Kill(Tween t)
+        {
+            t.killed = true;
+            active.Remove(t);
         }
     }
 
     public static class TweenExtensions
     {
+        // Both are 0 once the tween has been killed.
+        public static float Duration(this Tween t)
+        {
+            return t.killed ? 0 : t.duration;
+        }
+
+        public static float Elapsed(this Tween t)
+        {
+            return t.killed ? 0 : Math.Min(t.elapsed, t.duration);
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onComplete = action;
