@@ -128,15 +128,14 @@ namespace Tests
         }
 
         [Fact]
-        public void MissingGameAssetHoldsLoading()
+        public void MissingGameAssetIsLoggedAndTheGameStillStarts()
         {
             using (ClientScene.Hide(SpriteAtlasDef.AtlasDefs["TeenPattiUIAtlas"]))
             using (ClientScene scene = new ClientScene())
             {
                 scene.Login();
-                Assert.True(scene.RunUntil(() => scene.Logged("TeenPattiUIAtlas.spriteatlas load error")));
-                scene.Run(1);
-                Assert.Equal("ProcedureLoading", scene.Procedure);
+                Assert.True(scene.RunUntil(() => scene.Procedure == "ProcedureGame"));
+                Assert.True(scene.Logged("TeenPattiUIAtlas.spriteatlas load error"));
             }
         }
 

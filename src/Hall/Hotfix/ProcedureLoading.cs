@@ -49,8 +49,9 @@ namespace Hall.Hotfix
                     IResourceGroup group = Main.GameEntry.Resource.GetResourceGroup(groups[i]);
                     if (group == null)
                     {
-                        // An unknown group name stops here with no state change, so the procedure
-                        // stays in loading.
+                        // An unknown group name can't be downloaded, so the player goes back to the
+                        // hall.
+                        ChangeState<ProcedureHall>(procedureOwner);
                         return;
                     }
                     
@@ -93,8 +94,8 @@ namespace Hall.Hotfix
         //预加载资源
         public void loadResources(string name, string[] assets)
         {
-            // Completion happens only when every asset has loaded successfully. A single failure
-            // means loadComplete never becomes true.
+            // Completion happens when every asset has answered. A failed load is logged and counted
+            // too, so one missing asset never holds the loading.
             resourceCount = assets.Length;
             if(resourceCount <= 0)
             {
@@ -111,7 +112,7 @@ namespace Hall.Hotfix
         private void LoadAssetFailure(string assetName, LoadResourceStatus status, string errorMessage, object userdata)
         {
             Log.Error("asset {0} load error: {1}", assetName, errorMessage);
-
+            LoadAssetSuccess(assetName, null, 0f, userdata);
         }
 
         private void LoadAssetSuccess(string assetName, object asset, float duration, object userData)
