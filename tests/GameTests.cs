@@ -111,6 +111,17 @@ namespace Tests
         }
 
         [Fact]
+        public void IdleTimeoutReconnectsAndTheNewConnectionWatchesFromZero()
+        {
+            using ClientScene scene = new ClientScene();
+            scene.ReachLogin();
+            HallUNetWorkManager.Instance.m_DisHeartBeatTime = BaseUNetWorkManager.MAX_DIS_HEARTBEAT_TIME - 5;
+            Assert.True(scene.RunUntil(() => scene.Logged("heart timeout disconnect") && scene.Log.Count(line => line.StartsWith("[hall] accept")) == 2 && HallUNetWorkManager.Instance.NetWorkIsConnect()));
+            scene.Run(6);
+            Assert.Single(scene.Log, line => line.Contains("heart timeout disconnect"));
+        }
+
+        [Fact]
         public void DroppedHallGivesUpAfterThreeReconnectsAndSendStartsAnother()
         {
             using ClientScene scene = new ClientScene();

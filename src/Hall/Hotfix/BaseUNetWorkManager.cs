@@ -55,6 +55,7 @@ public abstract class BaseUNetWorkManager : IUNetWork {
 
     public virtual void Connect() {
         m_IsConnectSuccess = false;
+        m_DisHeartBeatTime = 0;
         if (m_USocket == null)
         {
             // Init runs again after a disconnect because DisConnect sets the socket to null.
@@ -170,8 +171,8 @@ public abstract class BaseUNetWorkManager : IUNetWork {
 
     public virtual void ConnectSuccess() {
         m_IsConnectSuccess = true;
-        // Idle watchdog. It advances by 5 per 5-second tick and only resets when a server
-        // heartbeat arrives.
+        // Idle watchdog. It advances by 5 per 5-second tick and resets when a server heartbeat
+        // arrives or a connect starts.
         TimerManager.Instance.AddTimerEvent(this, 5f, (long tid) =>
            {
                m_DisHeartBeatTime += 5;
