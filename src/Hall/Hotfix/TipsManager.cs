@@ -34,18 +34,19 @@ namespace Hall.Hotfix
         {
             if (m_WaitUseTips.Count > 0)
             {
-                // A form is opened while anything is queued. Each success dequeues exactly one
-                // message.
-                Main.GameEntry.UI.OpenUIForm("Assets/Hall/Base/Prefabs/TipTextView.prefab", "Top", OnOpenUIFormSuccess);
+                // Each open takes its message off the queue at once, so a form that loads for longer
+                // than the interval is not opened twice for one message.
+                string msg = m_WaitUseTips.Dequeue();
+                Main.GameEntry.UI.OpenUIForm("Assets/Hall/Base/Prefabs/TipTextView.prefab", "Top", form => OnOpenUIFormSuccess(form, msg));
             }
         }
-        private void OnOpenUIFormSuccess(IUIForm form)
+        private void OnOpenUIFormSuccess(IUIForm form, string msg)
         {
             UIForm uform = form as UIForm;
             var tip = uform.GetComponent<TipTextView>();
             if (tip)
             {
-                tip.ShowTips(m_WaitUseTips.Dequeue());
+                tip.ShowTips(msg);
                 var rect = tip.transform as RectTransform;
                 rect.anchoredPosition = Vector2.zero;
                 // Floats the tip up 200 units over 0.8 seconds, then closes it after a further
