@@ -22,6 +22,11 @@ namespace GameFramework.Event
             get { return 1; }
         }
 
+        public bool Check(int id, EventHandler<GameEventArgs> handler)
+        {
+            return m_Handlers.TryGetValue(id, out List<EventHandler<GameEventArgs>> handlers) && handlers.Contains(handler);
+        }
+
         public void Subscribe(int id, EventHandler<GameEventArgs> handler)
         {
             if (!m_Handlers.TryGetValue(id, out List<EventHandler<GameEventArgs>> handlers))

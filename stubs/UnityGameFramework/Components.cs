@@ -26,6 +26,11 @@ namespace UnityGameFramework.Runtime
 
     public sealed class EventComponent : MonoBehaviour
     {
+        public bool Check(int id, EventHandler<GameEventArgs> handler)
+        {
+            return GameFrameworkEntry.GetModule<EventManager>().Check(id, handler);
+        }
+
         public void Subscribe(int id, EventHandler<GameEventArgs> handler)
         {
             GameFrameworkEntry.GetModule<EventManager>().Subscribe(id, handler);

@@ -115,9 +115,12 @@ namespace Main.Hotfix
             {
                 return;
             }
-            // Subscribes on every call. OnCloseUIFormComplete unsubscribes once for each destroyed
-            // form, so each subscribe is matched by one unsubscribe.
-            GameEntry.Event.Subscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
+            // Subscribes only if not yet subscribed. OnCloseUIFormComplete unsubscribes when the last
+            // waiting form is done, so forms destroyed together share one subscription.
+            if (!GameEntry.Event.Check(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete))
+            {
+                GameEntry.Event.Subscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
+            }
             // The form must be registered before CloseUIForm, in case the close-complete event is
             // raised while CloseUIForm is still running.
             waitDestroy.Add(uiForm);
@@ -138,7 +141,10 @@ namespace Main.Hotfix
             {
                 return;
             }
-            GameEntry.Event.Subscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
+            if (!GameEntry.Event.Check(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete))
+            {
+                GameEntry.Event.Subscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
+            }
             waitDestroy.Add(uiForm);
             uiComponent.CloseUIForm(uiForm, userData);
         }
@@ -156,7 +162,10 @@ namespace Main.Hotfix
             {
                 return;
             }
-            GameEntry.Event.Subscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
+            if (!GameEntry.Event.Check(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete))
+            {
+                GameEntry.Event.Subscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
+            }
             waitDestroy.Add(uiForm);
             uiComponent.CloseUIForm(uiForm, userData);
         }
@@ -176,8 +185,11 @@ namespace Main.Hotfix
             }
             GameEntry.ObjectPool.GetObjectPool<GameFramework.UI.UIManager.UIFormInstanceObject>().ReleaseObject(ne.UIForm.Handle);
 
-            GameEntry.Event.Unsubscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
             waitDestroy.Remove(ne.UIForm);
+            if (waitDestroy.Count == 0)
+            {
+                GameEntry.Event.Unsubscribe(CloseUIFormCompleteEventArgs.EventId, OnCloseUIFormComplete);
+            }
 
         }
 
