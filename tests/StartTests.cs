@@ -23,15 +23,14 @@ namespace Tests
         }
 
         [Fact]
-        public void MissingMetadataFileIsLoggedAndHoldsTheHotfix()
+        public void MissingMetadataFileIsLoggedAndTheHotfixStillStarts()
         {
             using (ClientScene.Hide("Assets/StreamingAssets/Main.dll.bytes"))
             using (ClientScene scene = new ClientScene())
             {
                 Assert.True(scene.RunUntil(() => scene.Logged("Main.dll")));
-                scene.Run(1);
-                Assert.Equal("ProcedureCodeInit", scene.Procedure);
-                Assert.False(GameObject.Find("Launch Dialog") == null);
+                scene.ReachLogin();
+                Assert.True(GameObject.Find("Launch Dialog") == null);
             }
         }
 

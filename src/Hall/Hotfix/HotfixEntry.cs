@@ -55,13 +55,15 @@ namespace Hall.Hotfix
                     if (dllBytes == null)
                     {
                         UnityGameFramework.Runtime.Log.Error("无数据:{0}不存在", dllName);
-                        // A missing dll is logged and skipped without counting, so the counter
-                        // never reaches the total and StartHotfix is not called.
-                        return;
+                        // A missing dll is logged and skipped, but still counted, so the hotfix
+                        // starts once every load has answered.
                     }
-                    // Consistent mode expects the supplied metadata image to match the AOT
-                    // assembly built into the player.
-                    HybridCLR.RuntimeApi.LoadMetadataForAOTAssembly(dllBytes, HomologousImageMode.Consistent);
+                    else
+                    {
+                        // Consistent mode expects the supplied metadata image to match the AOT
+                        // assembly built into the player.
+                        HybridCLR.RuntimeApi.LoadMetadataForAOTAssembly(dllBytes, HomologousImageMode.Consistent);
+                    }
                     AOTLoadFlag++;
                     if (AOTLoadFlag == AOTFlag)
                     {
@@ -76,7 +78,7 @@ namespace Hall.Hotfix
             // Going through UnityWebRequest with a Uri lets the same path read StreamingAssets on
             // platforms where it is inside a package.
             var uri = new Uri(System.IO.Path.Combine(UnityEngine.Application.streamingAssetsPath, assetName + ".bytes"));
-            var request = UnityWebRequest.Get(uri);
+            using var request = UnityWebRequest.Get(uri);
             yield return request.SendWebRequest();
             if (request.isHttpError || request.isNetworkError)
             {
