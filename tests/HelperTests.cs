@@ -124,6 +124,11 @@ namespace Tests
             events.Subscribe(5, self = m => { ran.Add("last"); events.UnSubscribe(5, self); });
             events.Fire(5, msg);
             Assert.Equal(new[] { "a", "last" }, ran);
+            ran.Clear();
+            events.Subscribe(6, m => { ran.Add("clear"); events.UnAllSubscribe(6); });
+            events.Subscribe(6, a);
+            events.Fire(6, msg);
+            Assert.Equal(new[] { "clear" }, ran);
         }
 
         [Fact]
