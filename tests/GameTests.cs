@@ -105,9 +105,13 @@ namespace Tests
             scene.ReachLogin();
             Main.GameEntry.Event.Subscribe(UNetWorkReConnectionEventArgs.EventId, (sender, e) => reconnected.Add(((UNetWorkReConnectionEventArgs)e).NetName));
             Assert.True(scene.RunUntil(() => scene.Logged("[hall] recv 0/1 heartbeat reply len=2")));
-            scene.Server.Push(GameServer.Hall, 0, 2, Array.Empty<byte>());
-            Assert.True(scene.RunUntil(() => reconnected.Count == 1 && scene.Log.Count(line => line.StartsWith("[hall] accept")) == 2 && HallUNetWorkManager.Instance.NetWorkIsConnect()));
-            Assert.Equal(USocketNameDef.Hall, reconnected[0]);
+            // Each reconnect that succeeds starts the count of retries again.
+            for (int i = 1; i <= HallUNetWorkManager.Instance.MaxReConnectTimes + 1; i++)
+            {
+                scene.Server.Push(GameServer.Hall, 0, 2, Array.Empty<byte>());
+                Assert.True(scene.RunUntil(() => reconnected.Count == i && scene.Log.Count(line => line.StartsWith("[hall] accept")) == i + 1 && HallUNetWorkManager.Instance.NetWorkIsConnect()));
+            }
+            Assert.All(reconnected, name => Assert.Equal(USocketNameDef.Hall, name));
         }
 
         [Fact]

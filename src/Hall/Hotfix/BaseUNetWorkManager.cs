@@ -76,7 +76,7 @@ public abstract class BaseUNetWorkManager : IUNetWork {
         TimerManager.Instance.CancelTimerEvent(this);
         this.m_USocket = null;
         // Each failure retries up to MaxReConnectTimes (3). After that the counter resets and
-        // DisNetWork is fired. Nothing in this class resets the counter on success.
+        // DisNetWork is fired. A successful connect resets it too.
         if (NowReConnectTimes < MaxReConnectTimes)
         {
             NowReConnectTimes += 1;
@@ -171,6 +171,7 @@ public abstract class BaseUNetWorkManager : IUNetWork {
 
     public virtual void ConnectSuccess() {
         m_IsConnectSuccess = true;
+        NowReConnectTimes = 0;
         // Idle watchdog. It advances by 5 per 5-second tick and resets when a server heartbeat
         // arrives or a connect starts.
         TimerManager.Instance.AddTimerEvent(this, 5f, (long tid) =>

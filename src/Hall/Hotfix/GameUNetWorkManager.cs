@@ -43,7 +43,7 @@ public class GameUNetWorkManager : BaseUNetWorkManager {
     /// fired. The callback runs before the timers start.
     /// </summary>
     public override void ConnectSuccess() {
-        
+        NowReConnectTimes = 0;
         if(UNetWorkSuccess != null)
         {
             this.UNetWorkSuccess();
