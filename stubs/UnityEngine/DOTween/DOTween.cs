@@ -68,11 +68,11 @@ namespace DG.Tweening
         private int index;
         private bool started;
 
-        // The tween now plays inside this sequence. A sequence that has started or been killed takes no
-        // more; the tween then plays on its own.
+        // The tween now plays inside this sequence. A sequence that has started (as every killed one has)
+        // takes no more; the tween then plays on its own.
         public Sequence Append(Tween t)
         {
-            if (started || killed)
+            if (started)
             {
                 return this;
             }
