@@ -33,9 +33,9 @@ namespace Hall.Hotfix
         /// <summary>
         /// 补充AOT代码
         /// </summary>
-        private static int AOTFlag;
+        private static int AOTDllCount;
 
-        private static int AOTLoadFlag;
+        private static int AOTLoadedCount;
         
         public static void Start()
         {
@@ -45,9 +45,9 @@ namespace Hall.Hotfix
         {
              // Loads run as parallel coroutines; the counter reaching the list length is the only
              // trigger for StartHotfix.
-             AOTFlag = AOTDllNames.Length;
-             AOTLoadFlag = 0;
-            for (int i = 0; i < AOTFlag; i++)
+             AOTDllCount = AOTDllNames.Length;
+             AOTLoadedCount = 0;
+            for (int i = 0; i < AOTDllCount; i++)
             {
                 var dllName = AOTDllNames[i];
                 GameEntry.Instance.StartCoroutine(LoadMetadataDll(dllName, dllBytes =>
@@ -64,8 +64,8 @@ namespace Hall.Hotfix
                         // assembly built into the player.
                         HybridCLR.RuntimeApi.LoadMetadataForAOTAssembly(dllBytes, HomologousImageMode.Consistent);
                     }
-                    AOTLoadFlag++;
-                    if (AOTLoadFlag == AOTFlag)
+                    AOTLoadedCount++;
+                    if (AOTLoadedCount == AOTDllCount)
                     {
                         StartHotfix();
                     }
