@@ -45,16 +45,16 @@ namespace Hall.Hotfix
 
     /// <summary>
     /// Pooled repeating timers ticked every frame. Removal is deferred: cancelled or finished
-    /// timers are flagged and swept every RecyleTime seconds.
+    /// timers are flagged and swept every RecycleTime seconds.
     /// </summary>
     public class TimerManager : SingleMono<TimerManager>
     {
         private Queue<TimerInfo> m_UnUseQueue = new Queue<TimerInfo>();
         //正在使用的计时器列表
-        private List<TimerInfo> m_TimeInfoDic = new List<TimerInfo>();
+        private List<TimerInfo> m_TimeInfoList = new List<TimerInfo>();
 
-        private const float RecyleTime = 3;
-        private float m_RecyleTime = 0;
+        private const float RecycleTime = 3;
+        private float m_RecycleTime = 0;
 
         /// <summary>
         /// 获取可以使用的TIMERINFO
@@ -85,7 +85,7 @@ namespace Hall.Hotfix
             info.loopTimes = times;
             info.id = id;
             info.obj = obj;
-            m_TimeInfoDic.Add(info);
+            m_TimeInfoList.Add(info);
             return id;
         }
 
@@ -94,13 +94,13 @@ namespace Hall.Hotfix
         {
             if (id == 0) return;
 
-            for (int i = 0; i < m_TimeInfoDic.Count; i++)
+            for (int i = 0; i < m_TimeInfoList.Count; i++)
             {
-                if (m_TimeInfoDic[i].id == id)
+                if (m_TimeInfoList[i].id == id)
                 {
                     // This only flags the timer. It stays in the list until the next sweep but no
                     // longer ticks.
-                    m_TimeInfoDic[i].isRecycle = true;
+                    m_TimeInfoList[i].isRecycle = true;
                     return;
                 }
             }
@@ -109,11 +109,11 @@ namespace Hall.Hotfix
         //取消计时器
         public void CancelTimerEvent(object obj)
         {
-            for (int i = 0; i < m_TimeInfoDic.Count; i++)
+            for (int i = 0; i < m_TimeInfoList.Count; i++)
             {
-                if (m_TimeInfoDic[i].obj == obj)
+                if (m_TimeInfoList[i].obj == obj)
                 {
-                    m_TimeInfoDic[i].isRecycle = true;
+                    m_TimeInfoList[i].isRecycle = true;
                 }
             }
         }
@@ -123,11 +123,11 @@ namespace Hall.Hotfix
         {
             if (id == 0) return;
 
-            for (int i = 0; i < m_TimeInfoDic.Count; i++)
+            for (int i = 0; i < m_TimeInfoList.Count; i++)
             {
-                if (m_TimeInfoDic[i].id == id)
+                if (m_TimeInfoList[i].id == id)
                 {
-                    m_TimeInfoDic[i].isStop = true;
+                    m_TimeInfoList[i].isStop = true;
                     return;
                 }
             }
@@ -138,13 +138,13 @@ namespace Hall.Hotfix
         {
             if (id == 0) return;
 
-            for (int i = 0; i < m_TimeInfoDic.Count; i++)
+            for (int i = 0; i < m_TimeInfoList.Count; i++)
             {
-                if (m_TimeInfoDic[i].id == id)
+                if (m_TimeInfoList[i].id == id)
                 {
-                    m_TimeInfoDic[i].isStop = false;
+                    m_TimeInfoList[i].isStop = false;
                     // Resuming restarts the current interval from zero rather than continuing it.
-                    m_TimeInfoDic[i].cdTime = 0;
+                    m_TimeInfoList[i].cdTime = 0;
                     return;
                 }
             }
@@ -155,11 +155,11 @@ namespace Hall.Hotfix
         {
             if (id == 0) return id;
 
-            for (int i = 0; i < m_TimeInfoDic.Count; i++)
+            for (int i = 0; i < m_TimeInfoList.Count; i++)
             {
-                if (m_TimeInfoDic[i].id == id)
+                if (m_TimeInfoList[i].id == id)
                 {
-                    m_TimeInfoDic[i].cdTime = 0;
+                    m_TimeInfoList[i].cdTime = 0;
                 }
             }
             return id;
@@ -168,45 +168,45 @@ namespace Hall.Hotfix
 
         private void Update()
         {
-            m_RecyleTime += Time.deltaTime;
-            for (int i = 0; i < m_TimeInfoDic.Count; i++)
+            m_RecycleTime += Time.deltaTime;
+            for (int i = 0; i < m_TimeInfoList.Count; i++)
             {
-                if (m_TimeInfoDic[i].isRecycle == false && m_TimeInfoDic[i].isStop == false)
+                if (m_TimeInfoList[i].isRecycle == false && m_TimeInfoList[i].isStop == false)
                 {
-                    if (m_TimeInfoDic[i].loopTimes == 0)
+                    if (m_TimeInfoList[i].loopTimes == 0)
                     {
                         //时间先加上            
-                        m_TimeInfoDic[i].cdTime += Time.deltaTime;
+                        m_TimeInfoList[i].cdTime += Time.deltaTime;
                         //如果时间大于等于递减时间                        
-                        if (m_TimeInfoDic[i].cdTime >= m_TimeInfoDic[i].time)
+                        if (m_TimeInfoList[i].cdTime >= m_TimeInfoList[i].time)
                         {
                             //时间归0                            
-                            m_TimeInfoDic[i].cdTime -= m_TimeInfoDic[i].time;
-                            if (m_TimeInfoDic[i].callback != null)
+                            m_TimeInfoList[i].cdTime -= m_TimeInfoList[i].time;
+                            if (m_TimeInfoList[i].callback != null)
                             {
-                                m_TimeInfoDic[i].callback.Invoke(m_TimeInfoDic[i].id);
+                                m_TimeInfoList[i].callback.Invoke(m_TimeInfoList[i].id);
                             }
                         }
                     }
                     else
                     {
-                        if (m_TimeInfoDic[i].arriveLoopTimes < m_TimeInfoDic[i].loopTimes)
+                        if (m_TimeInfoList[i].arriveLoopTimes < m_TimeInfoList[i].loopTimes)
                         {
-                            m_TimeInfoDic[i].cdTime += Time.deltaTime;
+                            m_TimeInfoList[i].cdTime += Time.deltaTime;
                             //如果时间大于等于递减时间                        
-                            if (m_TimeInfoDic[i].cdTime >= m_TimeInfoDic[i].time)
+                            if (m_TimeInfoList[i].cdTime >= m_TimeInfoList[i].time)
                             {
                                 //时间归0    
-                                m_TimeInfoDic[i].cdTime -= m_TimeInfoDic[i].time;
-                                ++m_TimeInfoDic[i].arriveLoopTimes;
-                                if (m_TimeInfoDic[i].callback != null)
+                                m_TimeInfoList[i].cdTime -= m_TimeInfoList[i].time;
+                                ++m_TimeInfoList[i].arriveLoopTimes;
+                                if (m_TimeInfoList[i].callback != null)
                                 {
-                                    m_TimeInfoDic[i].callback.Invoke(m_TimeInfoDic[i].id);
+                                    m_TimeInfoList[i].callback.Invoke(m_TimeInfoList[i].id);
                                 }
                             }
-                            if (m_TimeInfoDic[i].arriveLoopTimes >= m_TimeInfoDic[i].loopTimes)
+                            if (m_TimeInfoList[i].arriveLoopTimes >= m_TimeInfoList[i].loopTimes)
                             {
-                                m_TimeInfoDic[i].isRecycle = true;
+                                m_TimeInfoList[i].isRecycle = true;
                             }
                         }
                     }
@@ -215,18 +215,18 @@ namespace Hall.Hotfix
             }
 
             //没帧大于3秒就去回收一次
-            if (m_RecyleTime >= RecyleTime)
+            if (m_RecycleTime >= RecycleTime)
             {
                 // Subtracting keeps the remainder, so sweeps stay about 3 seconds apart.
-                m_RecyleTime -= 3;
-                for (int i = 0; i < m_TimeInfoDic.Count; i++)
+                m_RecycleTime -= RecycleTime;
+                for (int i = 0; i < m_TimeInfoList.Count; i++)
                 {
-                    if (m_TimeInfoDic[i].isRecycle)
+                    if (m_TimeInfoList[i].isRecycle)
                     {
-                        TimerInfo info = m_TimeInfoDic[i];
+                        TimerInfo info = m_TimeInfoList[i];
                         info.Reset(); //重置
                         m_UnUseQueue.Enqueue(info);  // 加入备用列表
-                        m_TimeInfoDic.RemoveAt(i); //移除
+                        m_TimeInfoList.RemoveAt(i); //移除
                         // Step back after RemoveAt so the element shifted into slot i is not
                         // skipped.
                         i--;
@@ -237,7 +237,7 @@ namespace Hall.Hotfix
         private void OnDestroy()
         {
             m_UnUseQueue.Clear();
-            m_TimeInfoDic.Clear();
+            m_TimeInfoList.Clear();
         }
     }
 }
