@@ -34,9 +34,9 @@ namespace Hall.Hotfix
         {
             // Instances come from ReferencePool and are reused. Clear must reset every field, or
             // values leak into the next event.
-            DisNetWorkEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<DisNetWorkEventArgs>();
-            loadDataTableSuccessEventArgs.NetName = name;
-            return loadDataTableSuccessEventArgs;
+            DisNetWorkEventArgs disNetWorkEventArgs = ReferencePool.Acquire<DisNetWorkEventArgs>();
+            disNetWorkEventArgs.NetName = name;
+            return disNetWorkEventArgs;
         }
         
         public override void Clear()
@@ -70,9 +70,9 @@ namespace Hall.Hotfix
 
         public static DownLoadEventArgs Create(float progress)
         {
-            DownLoadEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<DownLoadEventArgs>();
-            loadDataTableSuccessEventArgs.Progress = progress;
-            return loadDataTableSuccessEventArgs;
+            DownLoadEventArgs downLoadEventArgs = ReferencePool.Acquire<DownLoadEventArgs>();
+            downLoadEventArgs.Progress = progress;
+            return downLoadEventArgs;
         }
         public override void Clear()
         {
@@ -104,9 +104,9 @@ namespace Hall.Hotfix
         
         public static EnterGameEventArgs Create(string id)
         {
-            EnterGameEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<EnterGameEventArgs>();
-            loadDataTableSuccessEventArgs.GameName = id;
-            return loadDataTableSuccessEventArgs;
+            EnterGameEventArgs enterGameEventArgs = ReferencePool.Acquire<EnterGameEventArgs>();
+            enterGameEventArgs.GameName = id;
+            return enterGameEventArgs;
         }
         
         public override void Clear()
@@ -139,9 +139,9 @@ namespace Hall.Hotfix
 
         public static LeaveGameEventArgs Create(string name)
         {
-            LeaveGameEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<LeaveGameEventArgs>();
-            loadDataTableSuccessEventArgs.GameName = name;
-            return loadDataTableSuccessEventArgs;
+            LeaveGameEventArgs leaveGameEventArgs = ReferencePool.Acquire<LeaveGameEventArgs>();
+            leaveGameEventArgs.GameName = name;
+            return leaveGameEventArgs;
         }
         
         public override void Clear()
@@ -200,8 +200,8 @@ namespace Hall.Hotfix
         /// </summary>
         public static LoginOutEventArgs Create()
         {
-            LoginOutEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<LoginOutEventArgs>();
-            return loadDataTableSuccessEventArgs;
+            LoginOutEventArgs loginOutEventArgs = ReferencePool.Acquire<LoginOutEventArgs>();
+            return loginOutEventArgs;
         }
         
         public override void Clear()
@@ -234,8 +234,8 @@ namespace Hall.Hotfix
 
         public static LoginSuccessEventArgs Create()
         {
-            LoginSuccessEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<LoginSuccessEventArgs>();
-            return loadDataTableSuccessEventArgs;
+            LoginSuccessEventArgs loginSuccessEventArgs = ReferencePool.Acquire<LoginSuccessEventArgs>();
+            return loginSuccessEventArgs;
         }
         
         public override void Clear()
@@ -274,10 +274,10 @@ namespace Hall.Hotfix
         
         public static UIEventArgs Create(string name,object data)
         {
-            UIEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<UIEventArgs>();
-            loadDataTableSuccessEventArgs.EventName = name;
-            loadDataTableSuccessEventArgs.UserData = data;
-            return loadDataTableSuccessEventArgs;
+            UIEventArgs uiEventArgs = ReferencePool.Acquire<UIEventArgs>();
+            uiEventArgs.EventName = name;
+            uiEventArgs.UserData = data;
+            return uiEventArgs;
         }
         public override void Clear()
         {
@@ -310,10 +310,10 @@ namespace Hall.Hotfix
 
         public static UNetWorkConnectSuccessArgs Create(string name)
         {
-            UNetWorkConnectSuccessArgs loadDataTableSuccessEventArgs =
+            UNetWorkConnectSuccessArgs uNetWorkConnectSuccessArgs =
                 ReferencePool.Acquire<UNetWorkConnectSuccessArgs>();
-            loadDataTableSuccessEventArgs.NetName = name;
-            return loadDataTableSuccessEventArgs;
+            uNetWorkConnectSuccessArgs.NetName = name;
+            return uNetWorkConnectSuccessArgs;
         }
         
         public override void Clear()
@@ -346,10 +346,10 @@ namespace Hall.Hotfix
 
         public static UNetWorkReConnectionEventArgs Create(string name)
         {
-            UNetWorkReConnectionEventArgs loadDataTableSuccessEventArgs =
+            UNetWorkReConnectionEventArgs uNetWorkReConnectionEventArgs =
                 ReferencePool.Acquire<UNetWorkReConnectionEventArgs>();
-            loadDataTableSuccessEventArgs.NetName = name;
-            return loadDataTableSuccessEventArgs;
+            uNetWorkReConnectionEventArgs.NetName = name;
+            return uNetWorkReConnectionEventArgs;
         }
         
         public override void Clear()
@@ -388,9 +388,9 @@ namespace Hall.Hotfix
 
         public static UserPropChangeEventArgs Create(int id)
         {
-            UserPropChangeEventArgs loadDataTableSuccessEventArgs = ReferencePool.Acquire<UserPropChangeEventArgs>();
-            loadDataTableSuccessEventArgs.PropId = id;
-            return loadDataTableSuccessEventArgs;
+            UserPropChangeEventArgs userPropChangeEventArgs = ReferencePool.Acquire<UserPropChangeEventArgs>();
+            userPropChangeEventArgs.PropId = id;
+            return userPropChangeEventArgs;
         }
 
         public override void Clear()
