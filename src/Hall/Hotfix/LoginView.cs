@@ -80,7 +80,7 @@ namespace Hall.Hotfix
         
         #region UI点击事件
 
-        void DisNetWorkEvent(object sender, GameFramework.Event.GameEventArgs asrg)
+        void DisNetWorkEvent(object sender, GameFramework.Event.GameEventArgs args)
         {
             SingleMono<TipsManager>.Instance.ShowTips( GameEntry.Localization.GetString("NetWorkConnectFailed"));
         }

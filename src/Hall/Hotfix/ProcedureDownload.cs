@@ -174,9 +174,9 @@ namespace Hall.Hotfix
             Variable varHall = procedureOwner.GetData("procedure");
             if (varHall != null)
             {
-                string hallProcdureStr = (string)varHall.GetValue();
+                string hallProcedureStr = (string)varHall.GetValue();
                 // Clears the "procedure" marker only when it holds "hall".
-                if (hallProcdureStr != null && hallProcdureStr == "hall")
+                if (hallProcedureStr != null && hallProcedureStr == "hall")
                 {
                     procedureOwner.RemoveData("procedure");
                 }

@@ -101,7 +101,7 @@ namespace Hall.Hotfix
             {
                 m_LoadedFlag.Add(pair, false);
                 GameEntry.Resource.LoadAsset(pair, new LoadAssetCallbacks(
-                       (string asestName, object asset, float duration, object userData) =>
+                       (string assetName, object asset, float duration, object userData) =>
                            {
                                m_LoadedFlag[pair] = true;
                            }, (string assetName, LoadResourceStatus status, string errorMessage, object userData) =>

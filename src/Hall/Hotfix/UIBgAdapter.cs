@@ -19,12 +19,12 @@ public class UIBgAdapter : MonoBehaviour
         // dimension and is smaller in the other stays at scale 1.
         if (currentScreenHeight != UIAdapt_TargetHeight || currentScreenWidth != UIAdapt_TargetWidth)
         {
-            var heigth_Scale =  currentScreenHeight/UIAdapt_TargetHeight ;
-            var width_Scale =  currentScreenWidth/UIAdapt_TargetWidth ;
+            var heightScale =  currentScreenHeight/UIAdapt_TargetHeight ;
+            var widthScale =  currentScreenWidth/UIAdapt_TargetWidth ;
 
             // The larger ratio is used so the background covers the screen; e.g. 2400x1080 gives
             // max(1.0, 1.25) = 1.25.
-            var scale = heigth_Scale > width_Scale ? heigth_Scale : width_Scale;
+            var scale = heightScale > widthScale ? heightScale : widthScale;
             
             //需要保证长度和高度一样 基于长或者高缩放
            gameObject.transform.localScale =  new Vector3(scale,scale,scale);

@@ -24,7 +24,7 @@ namespace Hall.Hotfix
         public string PhoneNumber;//注册手机号
         public int ID;//城市ID
         public int TodayHasGetAlmsCount;//今日已领取救济金次数（德扑0代表未领取）
-        public bool IsBuniness;
+        public bool IsBusiness;
         public int UpID;
     }
 
@@ -118,7 +118,7 @@ namespace Hall.Hotfix
             m_UserData.PhoneNumber = buffer.ReadString(len6);
             m_UserData.ID = buffer.ReadInt();
             m_UserData.TodayHasGetAlmsCount = buffer.ReadInt();
-            m_UserData.IsBuniness = buffer.ReadBoolean();
+            m_UserData.IsBusiness = buffer.ReadBoolean();
             m_UserData.UpID = buffer.ReadInt();
            
         }

@@ -22,7 +22,7 @@ namespace Hall.Hotfix.Game
         private string groupName = "Game";
         private int m_mainSerid;
         private readonly Dictionary<string, object> preloadRes = new ();
-        public string scenceName = string.Empty;
+        public string sceneName = string.Empty;
 
         public abstract string[] GetAssets();
 

@@ -12,18 +12,18 @@ namespace Hall.Hotfix.Game
     {
         public readonly Dictionary<string, IGameEntry> entries = new ();
 
-        private static EntryManager instence;
+        private static EntryManager instance;
 
         public static EntryManager Ins
         {
             get
             {
-                if (instence == null)
+                if (instance == null)
                 {
-                    instence = new EntryManager();
+                    instance = new EntryManager();
                 }
 
-                return instence;
+                return instance;
             }
         }
 
