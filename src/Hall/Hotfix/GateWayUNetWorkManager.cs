@@ -89,7 +89,7 @@ public class GateWayUNetWorkManager : BaseUNetWorkManager {
             if (sid == UNetWorkEventDef.SID_COMMON_SOCKET_ID)
             {
                 var cs = CSBuffer.New();
-                cs.WriteUInt16((ushort)0);
+                cs.WriteUInt16(0);
                 cs.mid = UNetWorkEventDef.MID_COMMON_MESSAGE_ID;
                 cs.sid = UNetWorkEventDef.SID_COMMON_SOCKET_ID;
                 cs.netid = GameNetIdDef.GateWayNetId;

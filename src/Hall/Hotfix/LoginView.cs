@@ -92,7 +92,7 @@ namespace Hall.Hotfix
             // the server reads.
             CSBuffer buffer = CSBuffer.New();
             buffer.mid = UNetWorkEventDef.MID_LOGIN_ID;
-            buffer.sid = UNetWorkEventDef.SID_CS_LOGIN;;
+            buffer.sid = UNetWorkEventDef.SID_CS_LOGIN;
             buffer.netid = GameNetIdDef.HallNetId;
             buffer.WriteByte((int)Utils.GetPlatformID());
             buffer.WriteByte(1);

@@ -76,15 +76,12 @@ namespace Hall.Hotfix
         {
             RoomInfo info =new RoomInfo();
             info.GameId = buffer.ReadUshort();
-            ushort len = buffer.ReadUshort();
-            info.ServerAddr = buffer.ReadString(len);
+            info.ServerAddr = buffer.ReadString(buffer.ReadUshort());
             info.ServerPort = buffer.ReadUshort();
             info.LessGold = buffer.ReadInt32();
             info.OnLineCount = buffer.ReadInt();
-            ushort len2 = buffer.ReadUshort();
-            info.ServerName = buffer.ReadString(len2);
-            ushort len3 = buffer.ReadUshort();
-            info.Description = buffer.ReadString(len3);
+            info.ServerName = buffer.ReadString(buffer.ReadUshort());
+            info.Description = buffer.ReadString(buffer.ReadUshort());
             info.CellScore = buffer.ReadInt();
             info.MaxScore = buffer.ReadInt();
             // A game id's list grows one room per message and is re-sorted on each add; duplicate

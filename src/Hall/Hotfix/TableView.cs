@@ -143,7 +143,6 @@ namespace Hall.Hotfix
             RectTransform rect = (RectTransform)m_ItemPrefab.transform;
             Vector2 itemSize = rect.sizeDelta;
             Rect viewRect = m_ScrollRect.viewport.rect;
-            float itemSize2;
             if (m_ScrollRect.vertical)
             {
                 float start = 0;
@@ -153,9 +152,8 @@ namespace Hall.Hotfix
                 // does not shift the first index.
                 float end = start + (content.sizeDelta.y - viewRect.height);
                 float posY = Mathf.Max(content.localPosition.y, start);
-                itemSize2 = itemSize.y;
                 // Only whole lines scrolled past count. The result is the first item of that line.
-                return Mathf.FloorToInt((Mathf.Min(posY, end) - start) / (space + itemSize2)) * count;
+                return Mathf.FloorToInt((Mathf.Min(posY, end) - start) / (space + itemSize.y)) * count;
             }
             else
             {
@@ -165,9 +163,7 @@ namespace Hall.Hotfix
                 // Horizontal content moves left as it scrolls, so its x position is negated to get
                 // a positive offset.
                 float posY = -content.localPosition.x;
-
-                itemSize2 = itemSize.x;
-                return Mathf.FloorToInt((Mathf.Min(Mathf.Max(start, posY), end) - start) / (space + itemSize2)) * count;
+                return Mathf.FloorToInt((Mathf.Min(Mathf.Max(start, posY), end) - start) / (space + itemSize.x)) * count;
             }
         }
 
@@ -181,8 +177,7 @@ namespace Hall.Hotfix
             {
                 CreatePool(1);
             }
-            GameObject obj = null;
-            obj = m_UnUseItems.Dequeue();
+            GameObject obj = m_UnUseItems.Dequeue();
             if (after)
             {
                 m_itemLst.Add(obj);

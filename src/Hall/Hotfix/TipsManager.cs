@@ -51,7 +51,7 @@ namespace Hall.Hotfix
                 rect.anchoredPosition = Vector2.zero;
                 // Floats the tip up 200 units over 0.8 seconds, then closes it after a further
                 // m_loadInterval delay.
-                var tweenMove = rect.DOBlendableLocalMoveBy(new Vector3(0, 200, 0), 0.8f).OnComplete(() =>
+                rect.DOBlendableLocalMoveBy(new Vector3(0, 200, 0), 0.8f).OnComplete(() =>
                 {
                     StartCoroutine(CloseTip(uform));
                 });

@@ -101,21 +101,16 @@ namespace Hall.Hotfix
             // Sex, CustomHeader and CurrentSignDay_Id are sent as single bytes and widened to int.
             m_UserData.Sex = buffer.ReadByte();
             m_UserData.CustomHeader = buffer.ReadByte();
-            ushort len = buffer.ReadUshort();
-            m_UserData.Account = buffer.ReadString(len);
-            ushort len2 = buffer.ReadUshort(); 
-            m_UserData.NickName = buffer.ReadString(len2);
+            m_UserData.Account = buffer.ReadString(buffer.ReadUshort());
+            m_UserData.NickName = buffer.ReadString(buffer.ReadUshort());
             // NickName is read before Password on the wire, unlike the field order in UserData.
-            ushort len4 = buffer.ReadUshort();
-            m_UserData.Password = buffer.ReadString(len4);
-            ushort len5 = buffer.ReadUshort(); 
-            m_UserData.HeaderExtensionName = buffer.ReadString(len5);
+            m_UserData.Password = buffer.ReadString(buffer.ReadUshort());
+            m_UserData.HeaderExtensionName = buffer.ReadString(buffer.ReadUshort());
             m_UserData.FirstRecharge = buffer.ReadBoolean();
             m_UserData.Sign_LeftTime = buffer.ReadInt();
             m_UserData.CurrentSignDay_Id = buffer.ReadByte();
             m_UserData.TodaySign = buffer.ReadBoolean();
-            ushort len6 = buffer.ReadUshort(); 
-            m_UserData.PhoneNumber = buffer.ReadString(len6);
+            m_UserData.PhoneNumber = buffer.ReadString(buffer.ReadUshort());
             m_UserData.ID = buffer.ReadInt();
             m_UserData.TodayHasGetAlmsCount = buffer.ReadInt();
             m_UserData.IsBusiness = buffer.ReadBoolean();
