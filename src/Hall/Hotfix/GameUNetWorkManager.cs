@@ -64,8 +64,8 @@ public class GameUNetWorkManager : BaseUNetWorkManager {
             {
                 var cs = CSBuffer.New();
                 // One-shot game request sent 0.02 s after connecting.
-                cs.mid = 301;
-                cs.sid = 5;
+                cs.mid = UNetWorkEventDef.MDM_3D_FRAME;
+                cs.sid = UNetWorkEventDef.SUB_3D_CS_G_CHECK_CLIENT_NETWORK;
                 cs.netid = GameNetIdDef.GameNetId;
                 m_USocket.Send(cs);
             }

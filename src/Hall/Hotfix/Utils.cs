@@ -139,20 +139,20 @@ namespace Hall.Hotfix
             switch (Application.platform)
             {
                 case RuntimePlatform.IPhonePlayer:
-                    id = 2;
+                    id = (ushort)PlatformID.E_PLATFORM_ID_IOS;
                     break;
                 case RuntimePlatform.Android:
-                    id = 3;
+                    id = (ushort)PlatformID.E_PLATFORM_ID_ANDROID;
                     break;
                 case RuntimePlatform.WebGLPlayer:
-                    id = 4;
+                    id = (ushort)PlatformID.E_PLATFORM_ID_WEBGL;
                     break;
                 case RuntimePlatform.WindowsPlayer:
                 case RuntimePlatform.WindowsEditor:
-                    id = 1;
+                    id = (ushort)PlatformID.E_PLATFORM_ID_PC;
                     break;
                 default:
-                    id = 0;
+                    id = (ushort)PlatformID.E_PLATFORM_ID_NULL;
                     break;
             }
             return id;
