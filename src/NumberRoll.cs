@@ -7,8 +7,8 @@ using UnityEngine.UI;
 /// </summary>
 public class NumberRoll : MonoBehaviour
 {
-    private Text txt1;
-    private Text txt2;
+    private Text currentText;
+    private Text nextText;
 
     public float spacing = 50;  //一个位置的距离
     public float speed = 0.5f;  //滚动到下一个位置的速度
@@ -26,8 +26,8 @@ public class NumberRoll : MonoBehaviour
     void Awake()
     {
         //获取2个滚动的对象；
-        txt1 = transform.GetComponent<Text>();
-        txt2 = transform.GetChild(0).GetComponent<Text>();
+        currentText = transform.GetComponent<Text>();
+        nextText = transform.GetChild(0).GetComponent<Text>();
     }
 
     /// <summary>
@@ -43,16 +43,16 @@ public class NumberRoll : MonoBehaviour
             {
                 return;
             }
-            txt1.text = curNum.ToString();
-            txt2.text = number.ToString();
-            txt1.transform.SetLocalPositionY(0);
+            currentText.text = curNum.ToString();
+            nextText.text = number.ToString();
+            currentText.transform.SetLocalPositionY(0);
             timer = 0;
         }
         else
         {
             // A non-animated set snaps back to 0 and stops any roll in progress.
-            txt1.text = number.ToString();
-            txt1.transform.SetLocalPositionY(0);
+            currentText.text = number.ToString();
+            currentText.transform.SetLocalPositionY(0);
             timer = -1;
         }
 
@@ -71,8 +71,8 @@ public class NumberRoll : MonoBehaviour
 
         float pos = 0;
 
-        // speed is the duration in seconds of one step. With speed 0.5 and spacing 50, txt1 is at
-        // y -25 after 0.25 s and stops at -50.
+        // speed is the duration in seconds of one step. With speed 0.5 and spacing 50,
+        // currentText is at y -25 after 0.25 s and stops at -50.
         if(timer >= speed)
         {
             timer = -1;
@@ -83,6 +83,6 @@ public class NumberRoll : MonoBehaviour
             pos = (timer / speed) * spacing;
         }
 
-        txt1.transform.SetLocalPositionY(-pos);
+        currentText.transform.SetLocalPositionY(-pos);
     }
 }

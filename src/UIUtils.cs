@@ -7,13 +7,13 @@ public class UIUtils
     /// A started sequence takes no more tweens, so each fade gets a new sequence, whose OnComplete runs
     /// that fade's action.
     /// </summary>
-    private static Sequence scrollSequence = DOTween.Sequence();
+    private static Sequence fadeSequence = DOTween.Sequence();
 
 
     public static void CanvasGroupGradient(UnityEngine.CanvasGroup canvasgroup, float start, float end, float time, Action action)
     {
-        scrollSequence = DOTween.Sequence();
-        scrollSequence.Append(DOTween.To((value) =>
+        fadeSequence = DOTween.Sequence();
+        fadeSequence.Append(DOTween.To((value) =>
         {
             canvasgroup.alpha = value;
         }, start, end, time)).OnComplete(() =>

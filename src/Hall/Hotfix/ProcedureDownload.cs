@@ -55,8 +55,8 @@ namespace Hall.Hotfix
             updateCount = 0;
             // Totals only the bytes and file counts that are still missing. For example, groups
             // with 100/40 and 50/50 compressed bytes (total/ready) give needUpdate = 60.
-            resourceGroups.ForEach((pair) => { needUpdate += pair.TotalCompressedLength - pair.ReadyCompressedLength;
-                updateCount += pair.TotalCount - pair.ReadyCount;
+            resourceGroups.ForEach((group) => { needUpdate += group.TotalCompressedLength - group.ReadyCompressedLength;
+                updateCount += group.TotalCount - group.ReadyCount;
             });
 
             // Only the first group is started here. OnUpdateResourcesComplete starts the next one,

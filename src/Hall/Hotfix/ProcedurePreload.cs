@@ -97,16 +97,16 @@ namespace Hall.Hotfix
 
             // A failed asset load also sets its flag to true, so one missing asset never blocks
             // startup.
-            foreach (var pair in preloadResources)
+            foreach (var resourceName in preloadResources)
             {
-                m_LoadedFlag.Add(pair, false);
-                GameEntry.Resource.LoadAsset(pair, new LoadAssetCallbacks(
+                m_LoadedFlag.Add(resourceName, false);
+                GameEntry.Resource.LoadAsset(resourceName, new LoadAssetCallbacks(
                        (string assetName, object asset, float duration, object userData) =>
                            {
-                               m_LoadedFlag[pair] = true;
+                               m_LoadedFlag[resourceName] = true;
                            }, (string assetName, LoadResourceStatus status, string errorMessage, object userData) =>
                                {
-                                   m_LoadedFlag[pair] = true;
+                                   m_LoadedFlag[resourceName] = true;
                                }));
             }
 

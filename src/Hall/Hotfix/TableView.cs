@@ -162,8 +162,8 @@ namespace Hall.Hotfix
                 float end = content.sizeDelta.x - viewRect.width;
                 // Horizontal content moves left as it scrolls, so its x position is negated to get
                 // a positive offset.
-                float posY = -content.localPosition.x;
-                return Mathf.FloorToInt((Mathf.Min(Mathf.Max(start, posY), end) - start) / (space + itemSize.x)) * count;
+                float posX = -content.localPosition.x;
+                return Mathf.FloorToInt((Mathf.Min(Mathf.Max(start, posX), end) - start) / (space + itemSize.x)) * count;
             }
         }
 
@@ -332,8 +332,8 @@ namespace Hall.Hotfix
                 {
                     PutObj(false);
                 }
-                int start = Mathf.Min(m_listSize, idx + m_showCount);
-                for (int i = Mathf.Max(m_firstIdx + m_showCount, idx); i < start; i++)
+                int end = Mathf.Min(m_listSize, idx + m_showCount);
+                for (int i = Mathf.Max(m_firstIdx + m_showCount, idx); i < end; i++)
                 {
                     GameObject obj = GetObj(true);
                     OnRefreshItem(obj, i);

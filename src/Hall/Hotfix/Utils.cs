@@ -240,8 +240,8 @@ namespace Hall.Hotfix
             skeletonGraphic.AnimationState.SetAnimation(0, animationName, loop);
             skeletonGraphic.AnimationState.TimeScale = 1;
             // Declared first so the lambda can unsubscribe itself after the first Complete.
-            Spine.AnimationState.TrackEntryDelegate mission = null;
-            mission = new Spine.AnimationState.TrackEntryDelegate((track) =>
+            Spine.AnimationState.TrackEntryDelegate completeHandler = null;
+            completeHandler = new Spine.AnimationState.TrackEntryDelegate((track) =>
             {
                 try
                 {
@@ -251,9 +251,9 @@ namespace Hall.Hotfix
                 catch (Exception)
                 {
                 }
-                skeletonGraphic.AnimationState.Complete -= mission;
+                skeletonGraphic.AnimationState.Complete -= completeHandler;
             });
-            skeletonGraphic.AnimationState.Complete += mission;
+            skeletonGraphic.AnimationState.Complete += completeHandler;
         }
 
     }

@@ -63,10 +63,10 @@ namespace Hall.Hotfix.Game
 
         public virtual void UNetworkException(object sender, GameEventArgs args)
         {
-            var tmp = (DisNetWorkEventArgs)args;
+            var ne = (DisNetWorkEventArgs)args;
             // Only losing the game socket leaves the game; disconnects on other sockets are
             // ignored here.
-            if (tmp.NetName == USocketNameDef.Game)
+            if (ne.NetName == USocketNameDef.Game)
             {
                 GameEntry.Event.Fire(this, LeaveGameEventArgs.Create(""));
                 SingleMono<TipsManager>.Instance.ShowTips(GameEntry.Localization.GetString("NetWorkConnectFailed"));
