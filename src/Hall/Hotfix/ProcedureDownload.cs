@@ -26,7 +26,7 @@ namespace Hall.Hotfix
         IFsm<IProcedureManager> m_procedureOwner;
 
         /// <summary>
-        /// This weight is not read in the shown code.
+        /// This weight is not read.
         /// </summary>
         readonly float downloadWeight = 0.6f;
 

@@ -26,7 +26,7 @@ namespace Hall.Hotfix
         protected override void OnLeave(IFsm<IProcedureManager> procedureOwner, bool isShutdown)
         {
             m_procedureOwner = null;
-            // hallForm stays -1 in the shown code. DestroyUIForm returns early when no form has
+            // Nothing sets hallForm, so it stays -1. DestroyUIForm returns early when no form has
             // that serial id.
             Main.Hotfix.UIExtension.DestroyUIForm(Main.GameEntry.UI, hallForm);
             base.OnLeave(procedureOwner, isShutdown);
