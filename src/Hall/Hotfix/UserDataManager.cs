@@ -24,7 +24,7 @@ namespace Hall.Hotfix
         public string PhoneNumber;//注册手机号
         public int ID;//城市ID
         public int TodayHasGetAlmsCount;//今日已领取救济金次数（德扑0代表未领取）
-        public bool IsBusiness;
+        public bool IsBuniness;
         public int UpID;
     }
 
@@ -113,7 +113,7 @@ namespace Hall.Hotfix
             m_UserData.PhoneNumber = buffer.ReadString(buffer.ReadUshort());
             m_UserData.ID = buffer.ReadInt();
             m_UserData.TodayHasGetAlmsCount = buffer.ReadInt();
-            m_UserData.IsBusiness = buffer.ReadBoolean();
+            m_UserData.IsBuniness = buffer.ReadBoolean();
             m_UserData.UpID = buffer.ReadInt();
            
         }

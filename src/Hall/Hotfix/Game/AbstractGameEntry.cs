@@ -22,7 +22,7 @@ namespace Hall.Hotfix.Game
         private string groupName = "Game";
         private int m_mainSerid;
         private readonly Dictionary<string, object> preloadRes = new ();
-        public string sceneName = string.Empty;
+        public string scenceName = string.Empty;
 
         public abstract string[] GetAssets();
 

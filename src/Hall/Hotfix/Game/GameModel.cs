@@ -36,7 +36,7 @@ namespace Hall.Hotfix.Game
             EventManager.Instance.Subscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_GR_LOGIN, UNetWorkEventDef.SUB_GR_LOGON_FINISH, GameNetIdDef.GameNetId), SCRoomLoginSuccess, false);
             EventManager.Instance.Subscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_GR_LOGIN, UNetWorkEventDef.SUB_GR_LOGON_ERROR, GameNetIdDef.GameNetId), SCRoomLoginError,false);
             EventManager.Instance.Subscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_FRAME, UNetWorkEventDef.SUB_3D_SC_AUTO_SIT, GameNetIdDef.GameNetId), SCAutoSit, false);
-            EventManager.Instance.Subscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_FRAME, UNetWorkEventDef.SUB_3D_SC_ROOM_INFO_OFFLINE, GameNetIdDef.GameNetId), ServerOffline, false);
+            EventManager.Instance.Subscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_FRAME, UNetWorkEventDef.SUB_3D_SC_ROOM_INFO_OFFLINE, GameNetIdDef.GameNetId), ServerOffine, false);
             EventManager.Instance.Subscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_GF_FRAME, UNetWorkEventDef.SUB_GF_SCENE, GameNetIdDef.GameNetId), SCGameSceneMsg, false);
             
             EventManager.Instance.Subscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_TABLE_USER_DATA, UNetWorkEventDef.SUB_3D_TABLE_USER_ENTER, GameNetIdDef.GameNetId), TablePlayerEnter, false);
@@ -95,7 +95,7 @@ namespace Hall.Hotfix.Game
             }
         }
 
-        protected virtual void ServerOffline(CSBuffer buffer)
+        protected virtual void ServerOffine(CSBuffer buffer)
         {
             Main.GameEntry.Event.Fire(this, LeaveGameEventArgs.Create(""));
         }
@@ -124,7 +124,7 @@ namespace Hall.Hotfix.Game
             EventManager.Instance.UnSubscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_GR_LOGIN, UNetWorkEventDef.SUB_GR_LOGON_FINISH, GameNetIdDef.GameNetId), SCRoomLoginSuccess);
             EventManager.Instance.UnSubscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_GR_LOGIN, UNetWorkEventDef.SUB_GR_LOGON_ERROR, GameNetIdDef.GameNetId), SCRoomLoginError);
             EventManager.Instance.UnSubscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_FRAME, UNetWorkEventDef.SUB_3D_SC_AUTO_SIT, GameNetIdDef.GameNetId), SCAutoSit);
-            EventManager.Instance.UnSubscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_FRAME, UNetWorkEventDef.SUB_3D_SC_ROOM_INFO_OFFLINE, GameNetIdDef.GameNetId), ServerOffline);
+            EventManager.Instance.UnSubscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_FRAME, UNetWorkEventDef.SUB_3D_SC_ROOM_INFO_OFFLINE, GameNetIdDef.GameNetId), ServerOffine);
             EventManager.Instance.UnSubscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_GF_FRAME, UNetWorkEventDef.SUB_GF_SCENE, GameNetIdDef.GameNetId), SCGameSceneMsg);
             
             EventManager.Instance.UnSubscribe(Utils.ReturnMsgEventId(UNetWorkEventDef.MDM_3D_TABLE_USER_DATA, UNetWorkEventDef.SUB_3D_TABLE_USER_ENTER, GameNetIdDef.GameNetId), TablePlayerEnter);
