@@ -44,7 +44,6 @@ namespace Hall.Hotfix
 
         private void OnOpenUIFormSuccess(object sender, GameFramework.Event.GameEventArgs e)
         {
-            OpenUIFormSuccessEventArgs ne = (OpenUIFormSuccessEventArgs)e;
 
         }
 

@@ -64,7 +64,6 @@ namespace Hall.Hotfix
 
         private void OnOpenUIFormSuccess(object sender, GameFramework.Event.GameEventArgs e)
         {
-            OpenUIFormSuccessEventArgs ne = (OpenUIFormSuccessEventArgs)e;
 
         }
 
