@@ -19,8 +19,14 @@ using EventManager = Hall.Hotfix.EventManager;
 
 namespace Tests
 {
-    public class HelperTests
+    public class HelperTests : IDisposable
     {
+        // Each test's objects, coroutines and tweens are gone before the next one starts.
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+        }
+
         private static void BuildObjectPool()
         {
             Transform builtin = new GameObject("Builtin").transform;
@@ -39,46 +45,39 @@ namespace Tests
         [Fact]
         public void TimerManagerTicksCancelsStopsResetsAndReusesSweptTimers()
         {
-            try
-            {
-                BuildObjectPool();
-                TimerManager tm = SingleMono<TimerManager>.Instance;
-                Dictionary<long, int> fired = new Dictionary<long, int>();
-                Action<long> count = id => fired[id] = fired.GetValueOrDefault(id) + 1;
-                object owner = new object();
-                long endless = tm.AddTimerEvent(null, 0.5f, count);
-                long counted = tm.AddTimerEvent(null, 0.25f, count, 3);
-                long byId = tm.AddTimerEvent(null, 0.25f, count);
-                long owned1 = tm.AddTimerEvent(owner, 0.25f, count);
-                long owned2 = tm.AddTimerEvent(owner, 0.25f, count);
-                long paused = tm.AddTimerEvent(null, 1f, count);
-                long reset = tm.AddTimerEvent(null, 1f, count);
-                Steps(1);
-                tm.CancelTimerEvent(byId);
-                tm.CancelTimerEvent(owner);
-                Steps(2);
-                tm.StopTimerEvent(paused);
-                Assert.Equal(reset, tm.ResetCDTimeTimer(reset));
-                Steps(3);
-                Assert.Equal(new[] { 3, 3, 1, 1, 1, 0, 0 }, new[] { endless, counted, byId, owned1, owned2, paused, reset }.Select(id => fired.GetValueOrDefault(id)));
-                tm.CancelStopTimerEvent(paused);
-                Steps(3);
-                Assert.Equal(0, fired.GetValueOrDefault(paused));
-                Assert.Equal(1, fired[reset]);
-                Steps(1);
-                Assert.Equal(1, fired[paused]);
-                Steps(2);
-                long again = tm.AddTimerEvent(null, 0.25f, count, 2);
-                long again2 = tm.AddTimerEvent(null, 0.25f, count);
-                Steps(3);
-                Assert.Equal(2, fired[again]);
-                Assert.Equal(3, fired[again2]);
-                Assert.Equal((int)(15 * 0.25f / 0.5f), fired[endless]);
-            }
-            finally
-            {
-                EngineLoop.Reset();
-            }
+            BuildObjectPool();
+            TimerManager tm = SingleMono<TimerManager>.Instance;
+            Dictionary<long, int> fired = new Dictionary<long, int>();
+            Action<long> count = id => fired[id] = fired.GetValueOrDefault(id) + 1;
+            object owner = new object();
+            long endless = tm.AddTimerEvent(null, 0.5f, count);
+            long counted = tm.AddTimerEvent(null, 0.25f, count, 3);
+            long byId = tm.AddTimerEvent(null, 0.25f, count);
+            long owned1 = tm.AddTimerEvent(owner, 0.25f, count);
+            long owned2 = tm.AddTimerEvent(owner, 0.25f, count);
+            long paused = tm.AddTimerEvent(null, 1f, count);
+            long reset = tm.AddTimerEvent(null, 1f, count);
+            Steps(1);
+            tm.CancelTimerEvent(byId);
+            tm.CancelTimerEvent(owner);
+            Steps(2);
+            tm.StopTimerEvent(paused);
+            Assert.Equal(reset, tm.ResetCDTimeTimer(reset));
+            Steps(3);
+            Assert.Equal(new[] { 3, 3, 1, 1, 1, 0, 0 }, new[] { endless, counted, byId, owned1, owned2, paused, reset }.Select(id => fired.GetValueOrDefault(id)));
+            tm.CancelStopTimerEvent(paused);
+            Steps(3);
+            Assert.Equal(0, fired.GetValueOrDefault(paused));
+            Assert.Equal(1, fired[reset]);
+            Steps(1);
+            Assert.Equal(1, fired[paused]);
+            Steps(2);
+            long again = tm.AddTimerEvent(null, 0.25f, count, 2);
+            long again2 = tm.AddTimerEvent(null, 0.25f, count);
+            Steps(3);
+            Assert.Equal(2, fired[again]);
+            Assert.Equal(3, fired[again2]);
+            Assert.Equal((int)(15 * 0.25f / 0.5f), fired[endless]);
         }
 
         [Fact]
@@ -134,32 +133,25 @@ namespace Tests
         [Fact]
         public void SingleMonoLivesUnderThePoolDestroysDuplicatesAndComesBack()
         {
-            try
-            {
-                BuildObjectPool();
-                GameObject holder = GameObject.Find("Game Framework/Builtin/Object Pool");
-                new GameObject("SingleMono").transform.SetParent(holder.transform);
-                TimerManager first = SingleMono<TimerManager>.Instance;
-                Assert.Same(first.gameObject, GameObject.Find("Game Framework/Builtin/Object Pool/SingleMono/TimerManager"));
-                Assert.Equal(1, holder.transform.childCount);
-                GameObject other = new GameObject("Other");
-                other.AddComponent<TimerManager>();
-                Assert.NotNull(other.transform.GetComponent<TimerManager>());
-                EngineLoop.Step(0.1f);
-                Assert.Null(other.transform.GetComponent<TimerManager>());
-                Assert.True(other);
-                Assert.Same(first, SingleMono<TimerManager>.Instance);
-                UnityEngine.Object.Destroy(first.gameObject);
-                EngineLoop.Step(0.1f);
-                TimerManager second = SingleMono<TimerManager>.Instance;
-                Assert.False(first);
-                Assert.NotSame(first, second);
-                Assert.Same(second.gameObject, GameObject.Find("Game Framework/Builtin/Object Pool/SingleMono/TimerManager"));
-            }
-            finally
-            {
-                EngineLoop.Reset();
-            }
+            BuildObjectPool();
+            GameObject holder = GameObject.Find("Game Framework/Builtin/Object Pool");
+            new GameObject("SingleMono").transform.SetParent(holder.transform);
+            TimerManager first = SingleMono<TimerManager>.Instance;
+            Assert.Same(first.gameObject, GameObject.Find("Game Framework/Builtin/Object Pool/SingleMono/TimerManager"));
+            Assert.Equal(1, holder.transform.childCount);
+            GameObject other = new GameObject("Other");
+            other.AddComponent<TimerManager>();
+            Assert.NotNull(other.transform.GetComponent<TimerManager>());
+            EngineLoop.Step(0.1f);
+            Assert.Null(other.transform.GetComponent<TimerManager>());
+            Assert.True(other);
+            Assert.Same(first, SingleMono<TimerManager>.Instance);
+            UnityEngine.Object.Destroy(first.gameObject);
+            EngineLoop.Step(0.1f);
+            TimerManager second = SingleMono<TimerManager>.Instance;
+            Assert.False(first);
+            Assert.NotSame(first, second);
+            Assert.Same(second.gameObject, GameObject.Find("Game Framework/Builtin/Object Pool/SingleMono/TimerManager"));
         }
 
         [Fact]
@@ -234,53 +226,39 @@ namespace Tests
         [Fact]
         public void UtilsLoadsAFileImageAndReportsAFailedUrlWithNull()
         {
-            try
+            string dir = Directory.CreateTempSubdirectory("img").FullName;
+            string file = Path.Combine(dir, "face.png");
+            File.WriteAllBytes(file, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
+            MonoBehaviour host = new GameObject("host").AddComponent<MonoBehaviour>();
+            Texture2D[] got = new Texture2D[2];
+            int done = 0;
+            host.StartCoroutine(Utils.SendLoadImgRequest(new Uri(file).AbsoluteUri, t => { got[0] = t; done++; }));
+            host.StartCoroutine(Utils.SendLoadImgRequest(new Uri(Path.Combine(dir, "missing.png")).AbsoluteUri, t => { got[1] = t; done++; }));
+            DateTime limit = DateTime.Now.AddSeconds(10);
+            while (done < 2 && DateTime.Now < limit)
             {
-                string dir = Directory.CreateTempSubdirectory("img").FullName;
-                string file = Path.Combine(dir, "face.png");
-                File.WriteAllBytes(file, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
-                MonoBehaviour host = new GameObject("host").AddComponent<MonoBehaviour>();
-                Texture2D[] got = new Texture2D[2];
-                int done = 0;
-                host.StartCoroutine(Utils.SendLoadImgRequest(new Uri(file).AbsoluteUri, t => { got[0] = t; done++; }));
-                host.StartCoroutine(Utils.SendLoadImgRequest(new Uri(Path.Combine(dir, "missing.png")).AbsoluteUri, t => { got[1] = t; done++; }));
-                DateTime limit = DateTime.Now.AddSeconds(10);
-                while (done < 2 && DateTime.Now < limit)
-                {
-                    EngineLoop.Step(1 / 30f);
-                    Thread.Sleep(2);
-                }
-                Assert.Equal(2, done);
-                Assert.NotNull(got[0]);
-                Assert.Null(got[1]);
+                EngineLoop.Step(1 / 30f);
+                Thread.Sleep(2);
             }
-            finally
-            {
-                EngineLoop.Reset();
-            }
+            Assert.Equal(2, done);
+            Assert.NotNull(got[0]);
+            Assert.Null(got[1]);
         }
 
         [Fact]
         public void UtilsPlaySkeletonGraphicAniCallsBackOnceEvenWhenLooping()
         {
-            try
-            {
-                Utils.PlaySkeletonGraphicAni(null, "idle", () => throw new InvalidOperationException());
-                SkeletonGraphic skeleton = new GameObject("spine").AddComponent<SkeletonGraphic>();
-                skeleton.AnimationState.TimeScale = 0;
-                int calls = 0;
-                Utils.PlaySkeletonGraphicAni(skeleton, "win", () => calls++, true);
-                SkeletonGraphic failing = new GameObject("spine2").AddComponent<SkeletonGraphic>();
-                int failingCalls = 0;
-                Utils.PlaySkeletonGraphicAni(failing, "lose", () => { failingCalls++; throw new InvalidOperationException(); }, true);
-                Steps(5);
-                Assert.Equal(1, calls);
-                Assert.Equal(1, failingCalls);
-            }
-            finally
-            {
-                EngineLoop.Reset();
-            }
+            Utils.PlaySkeletonGraphicAni(null, "idle", () => throw new InvalidOperationException());
+            SkeletonGraphic skeleton = new GameObject("spine").AddComponent<SkeletonGraphic>();
+            skeleton.AnimationState.TimeScale = 0;
+            int calls = 0;
+            Utils.PlaySkeletonGraphicAni(skeleton, "win", () => calls++, true);
+            SkeletonGraphic failing = new GameObject("spine2").AddComponent<SkeletonGraphic>();
+            int failingCalls = 0;
+            Utils.PlaySkeletonGraphicAni(failing, "lose", () => { failingCalls++; throw new InvalidOperationException(); }, true);
+            Steps(5);
+            Assert.Equal(1, calls);
+            Assert.Equal(1, failingCalls);
         }
 
         [Fact]
@@ -304,34 +282,27 @@ namespace Tests
         [Fact]
         public void UIExtensionFadesAlphaAndSmoothsSliderOverFrames()
         {
-            try
+            GameObject go = new GameObject("fade");
+            CanvasGroup group = go.AddComponent<CanvasGroup>();
+            Slider slider = go.AddComponent<Slider>();
+            Slider instant = new GameObject("instant").AddComponent<Slider>();
+            MonoBehaviour host = go.AddComponent<MonoBehaviour>();
+            EngineLoop.Step(0.25f);
+            group.alpha = 0.9f;
+            slider.value = 0.5f;
+            List<float> alphas = new List<float>(), values = new List<float>();
+            host.StartCoroutine(group.FadeToAlpha(0.1f, 1f));
+            host.StartCoroutine(slider.SmoothValue(0.2f, 0.5f));
+            host.StartCoroutine(instant.SmoothValue(0.4f, 0f));
+            Assert.Equal(0.4f, instant.value);
+            for (int frame = 0; frame < 6; frame++)
             {
-                GameObject go = new GameObject("fade");
-                CanvasGroup group = go.AddComponent<CanvasGroup>();
-                Slider slider = go.AddComponent<Slider>();
-                Slider instant = new GameObject("instant").AddComponent<Slider>();
-                MonoBehaviour host = go.AddComponent<MonoBehaviour>();
+                alphas.Add(group.alpha);
+                values.Add(slider.value);
                 EngineLoop.Step(0.25f);
-                group.alpha = 0.9f;
-                slider.value = 0.5f;
-                List<float> alphas = new List<float>(), values = new List<float>();
-                host.StartCoroutine(group.FadeToAlpha(0.1f, 1f));
-                host.StartCoroutine(slider.SmoothValue(0.2f, 0.5f));
-                host.StartCoroutine(instant.SmoothValue(0.4f, 0f));
-                Assert.Equal(0.4f, instant.value);
-                for (int frame = 0; frame < 6; frame++)
-                {
-                    alphas.Add(group.alpha);
-                    values.Add(slider.value);
-                    EngineLoop.Step(0.25f);
-                }
-                Assert.Equal(new[] { 0.25f, 0.5f, 0.75f, 1f }.Select(t => Mathf.Lerp(0.9f, 0.1f, t)).Concat(new[] { 0.1f, 0.1f }), alphas);
-                Assert.Equal(new[] { Mathf.Lerp(0.5f, 0.2f, 0.5f), Mathf.Lerp(0.5f, 0.2f, 1f), 0.2f, 0.2f, 0.2f, 0.2f }, values);
             }
-            finally
-            {
-                EngineLoop.Reset();
-            }
+            Assert.Equal(new[] { 0.25f, 0.5f, 0.75f, 1f }.Select(t => Mathf.Lerp(0.9f, 0.1f, t)).Concat(new[] { 0.1f, 0.1f }), alphas);
+            Assert.Equal(new[] { Mathf.Lerp(0.5f, 0.2f, 0.5f), Mathf.Lerp(0.5f, 0.2f, 1f), 0.2f, 0.2f, 0.2f, 0.2f }, values);
         }
 
         [Fact]
